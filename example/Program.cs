@@ -1,27 +1,33 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using Torrimex.Navsuite.Applications.Common;
 using Torrimex.Navsuite.Applications.Position;
 using Torrimex.Navsuite.ChannelManager.Channel;
 using Torrimex.Navsuite.ClientChannelHandling;
+using Torrimex.Navsuite.Devices;
 using Torrimex.Navsuite.SetupProperties;
 
 namespace Torrimex.Navsuite.Example
 {
   /// <summary>
-  /// Does the host's part: the settings, the channels, the Position application's pane and its
-  /// menu in a window.
+  /// Does the host's part: the settings, the channels, the GPS receiver, and the Position
+  /// application's pane and its menu in a window.
   /// </summary>
   public static class Program
   {
-    private static readonly string[] ChannelNames = { "Vessel.Heading.Ground", "Vessel.Speed.Ground",
-      "Vessel.Pos", "Nav.GPS.Quality", "Nav.GPS.HDOP", "Nav.LocalTime", "Nav.UTC", "Position.TDs", "GPS.Satellites" };
-
     [STAThread]
     private static void Main(string[] args)
     {
-      Application.Run(new SingletonApplicationContext(CreateWindow(args)));
+      Form window = CreateWindow(args);
+      // The first argument, where it is not an option, is the receiver's feed file.
+      if(args.Length > 0 && !args[0].StartsWith("--"))
+      {
+        GpsReceiver receiver = new GpsReceiver(File.ReadLines(args[0]));
+        window.Shown += delegate { receiver.Start(); };
+      }
+      Application.Run(new SingletonApplicationContext(window));
     }
 
     /// <summary>
@@ -30,7 +36,7 @@ namespace Torrimex.Navsuite.Example
     public static Form CreateWindow(string[] args)
     {
       GlobalProperties.Instance.NavigationPhantomLoran = Array.IndexOf(args, "--phantom-loran") >= 0;
-      foreach(string name in ChannelNames)
+      foreach(string name in GpsReceiver.ChannelNames)
         ClientChannelHandler.Instance.ClientChannels[name] = new Channel();
 
       PositionApplication application = new PositionApplication();

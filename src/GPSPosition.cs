@@ -95,7 +95,13 @@ namespace Torrimex.Navsuite.Applications.Position
     private void SetTexts(int first, params string[] texts)
     {
       for(int iter = 0; iter < texts.Length; iter++)
-        _labels[first + iter].Text = texts[iter];
+      {
+        Label label = _labels[first + iter];
+        label.Text = texts[iter];
+        // A text that outgrows its cell is laid out again at the next paint.
+        if(TextRenderer.MeasureText(label.Text, label.Font).Width > label.Width)
+          CallResize = true;
+      }
     }
 
     protected override void OnLayout(LayoutEventArgs e)

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Torrimex.Navsuite.Applications.Common;
 using Torrimex.Navsuite.Applications.Position;
+using Torrimex.Navsuite.Devices;
 using Torrimex.Navsuite.Example;
 using Torrimex.Navsuite.SharedLocalModules;
 using Torrimex.Navsuite.UI;
@@ -76,6 +77,79 @@ namespace Torrimex.Navsuite.Tests
       Click("btnPosition");
       Assert.True(_gps.Visible);
       Assert.NotNull(_menu.Controls["btnSatInfo"]);
+    }
+
+    private const string Satellites = "GPS.Satellites=1,Tracking,12,45,310,62;1,Tracking,3,41,45,30;"
+      + "0,Searching,7,0,0,0;1,Tracking,25,38,200,15";
+
+    // The receiver's stand-in writes the channels, a frame each call.
+    private static GpsReceiver Receiver(params string[] feed)
+    {
+      return new GpsReceiver(feed);
+    }
+
+    [Fact]
+    public void GpsReadoutShowsTheChannels()
+    {
+      Open();
+      Receiver("Vessel.Pos=47.6062,-122.3321", "Vessel.Speed.Ground=6.44", "Vessel.Heading.Ground=87.5",
+        "Nav.GPS.Quality=3D", "Nav.LocalTime=2014-05-06 12:30:00").WriteNextFrame();
+      Assert.Equal("47°36.372'N", Gps("lblLat"));
+      Assert.Equal("122°19.926'W", Gps("lblLon"));
+      Assert.Equal("6.4 kn", Gps("lblSOGValue"));
+      Assert.Equal("87.5", Gps("lblCOGValue"));
+      Assert.Equal("GPS Fix Mode: 3D", Gps("lblFixMode"));
+      Assert.Equal("Datum: WGS84", Gps("lblDatum"));
+      Assert.Equal("12:30", Gps("lblTime"));
+      Assert.Equal("05/06/2014", Gps("lblDate"));
+    }
+
+    [Fact]
+    public void TdsShowWithTheirGriAndTheButtonTogglesToGps()
+    {
+      Open("--phantom-loran");
+      GpsReceiver receiver = Receiver("Vessel.Pos=47.6062,-122.3321", "Position.TDs=", "",
+        "Position.TDs=27123.4,41234.5,9960", "", "Position.TDs=");
+      receiver.WriteNextFrame();
+      Assert.Equal("TDs", _menu.GetButton("MainPanel", "btnGpsTds").AdditionalButtonText);
+      Assert.Equal("GRI: ----", Gps("lblDatum"));
+      Assert.Equal("--°--.---'-", Gps("lblLat"));
+
+      receiver.WriteNextFrame();
+      Assert.Equal("27123.4", Gps("lblLat"));
+      Assert.Equal("41234.5", Gps("lblLon"));
+      Assert.Equal("GRI: 9960", Gps("lblDatum"));
+
+      Click("btnGpsTds");
+      Assert.Equal("GPS", _menu.GetButton("MainPanel", "btnGpsTds").AdditionalButtonText);
+      Assert.Equal("47°36.372'N", Gps("lblLat"));
+      Assert.Equal("Datum: WGS84", Gps("lblDatum"));
+
+      Click("btnGpsTds");
+      receiver.WriteNextFrame();
+      Assert.Equal("GRI: ----", Gps("lblDatum"));
+      Assert.Equal("---°--.---'-", Gps("lblLon"));
+    }
+
+    [Fact]
+    public void SatellitePageListsTheValidSatellitesByNumber()
+    {
+      Open();
+      Click("btnSatInfo");
+      GpsReceiver receiver = Receiver(Satellites, "Nav.GPS.HDOP=0.9", "", "GPS.Satellites=1,Lost,30,10,5,2");
+      receiver.WriteNextFrame();
+      Assert.Equal(new[] { "3 41 Tracking 45° 30°", "12 45 Tracking 310° 62°", "25 38 Tracking 200° 15°" },
+        Enumerable.Range(0, 3).Select(Row));
+      Assert.Equal("HDOP: 0.9", _sat.Controls["lblHDOP"].Text);
+
+      receiver.WriteNextFrame();
+      Assert.Equal(new[] { "30 10 Lost 5° 2°", "", "" }, Enumerable.Range(0, 3).Select(Row));
+    }
+
+    private string Row(int row)
+    {
+      Control[] cells = Enumerable.Range(0, 5).SelectMany(col => _sat.Controls.Find("row" + row + "col" + col, false)).ToArray();
+      return string.Join(" ", cells.Select(c => c.Text)).Trim();
     }
   }
 }
