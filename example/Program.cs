@@ -6,14 +6,17 @@ using Torrimex.Navsuite.Applications.Common;
 using Torrimex.Navsuite.Applications.Position;
 using Torrimex.Navsuite.ChannelManager.Channel;
 using Torrimex.Navsuite.ClientChannelHandling;
+using Torrimex.Navsuite.Common;
 using Torrimex.Navsuite.Devices;
+using Torrimex.Navsuite.EventMediator;
+using Torrimex.Navsuite.EventMediatorPublishableEvents;
 using Torrimex.Navsuite.SetupProperties;
 
 namespace Torrimex.Navsuite.Example
 {
   /// <summary>
   /// Does the host's part: the settings, the channels, the GPS receiver, and the Position
-  /// application's pane and its menu in a window.
+  /// application's pane and its menu in a window, with the host's time-format setting.
   /// </summary>
   public static class Program
   {
@@ -36,6 +39,7 @@ namespace Torrimex.Navsuite.Example
     public static Form CreateWindow(string[] args)
     {
       GlobalProperties.Instance.NavigationPhantomLoran = Array.IndexOf(args, "--phantom-loran") >= 0;
+      GlobalProperties.Instance.TimeFormat = TimeFormat.TwentyFourHour;
       foreach(string name in GpsReceiver.ChannelNames)
         ClientChannelHandler.Instance.ClientChannels[name] = new Channel();
 
@@ -50,6 +54,17 @@ namespace Torrimex.Navsuite.Example
       pane.ApplicationMenu.Dock = DockStyle.Bottom;
       window.Controls.Add(pane);
       window.Controls.Add(pane.ApplicationMenu);
+
+      // The host's own time-format setting, beside the pane.
+      CheckBox twelveHour = new CheckBox();
+      twelveHour.Text = "12-hour time";
+      twelveHour.Dock = DockStyle.Top;
+      twelveHour.CheckedChanged += delegate
+      {
+        GlobalProperties.Instance.TimeFormat = twelveHour.Checked ? TimeFormat.TwelveHour : TimeFormat.TwentyFourHour;
+        EventMediatorFacade.Publish(new SystemTimeFormatChangedEventArgs(GlobalProperties.Instance.TimeFormat));
+      };
+      window.Controls.Add(twelveHour);
       return window;
     }
   }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Torrimex.Navsuite.Applications.Common;
 using Torrimex.Navsuite.Applications.Position;
@@ -150,6 +151,39 @@ namespace Torrimex.Navsuite.Tests
     {
       Control[] cells = Enumerable.Range(0, 5).SelectMany(col => _sat.Controls.Find("row" + row + "col" + col, false)).ToArray();
       return string.Join(" ", cells.Select(c => c.Text)).Trim();
+    }
+
+    [Fact]
+    public void TimeFormatSettingLaysTheTimeOutAgainAndTheNextRefreshFollowsIt()
+    {
+      Open();
+      Receiver("Nav.LocalTime=2014-05-06 12:30:00").WriteNextFrame();
+      Assert.Equal("12:30", Gps("lblTime"));
+      _gps.Refresh();
+      Assert.False(_gps.CallResize);
+
+      _window.Controls.OfType<CheckBox>().Single().Checked = true;
+      Assert.True(_gps.CallResize);
+      // The refresh timer's update reaches the UI thread through the application context.
+      for(DateTime end = DateTime.Now.AddSeconds(5); Gps("lblTime") != "12:30 PM" && DateTime.Now < end; Thread.Sleep(50))
+        Application.DoEvents();
+      Assert.Equal("12:30 PM", Gps("lblTime"));
+      Assert.False(_gps.CallResize);
+    }
+
+    [Fact]
+    public void HiddenPaneTakesNoWritesUntilShownAgain()
+    {
+      Open();
+      GpsReceiver receiver = Receiver("Nav.GPS.HDOP=0.9", "", "Nav.GPS.HDOP=1.2");
+      _pane.Hide();
+      receiver.WriteNextFrame();
+      Assert.Equal("HDOP: --", _sat.Controls["lblHDOP"].Text);
+
+      _pane.Show();
+      Click("btnSatInfo");
+      receiver.WriteNextFrame();
+      Assert.Equal("HDOP: 1.2", _sat.Controls["lblHDOP"].Text);
     }
   }
 }
