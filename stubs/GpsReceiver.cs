@@ -62,8 +62,9 @@ namespace Torrimex.Navsuite.Devices
         if(line.StartsWith("#"))
           continue;
         int equals = line.IndexOf('=');
+        string name = line.Substring(0, Math.Max(equals, 0)).Trim();
         Func<string, object> reader;
-        if(equals < 0 || !Readers.TryGetValue(line.Substring(0, equals).Trim(), out reader))
+        if(equals < 0 || !Readers.TryGetValue(name, out reader))
         {
           Console.Error.WriteLine("feed line {0} names no channel: {1}", lineNumber, line);
           continue;
@@ -71,7 +72,7 @@ namespace Torrimex.Navsuite.Devices
         string value = line.Substring(equals + 1).Trim();
         try
         {
-          frame.Add(new KeyValuePair<string, object>(line.Substring(0, equals).Trim(), value.Length == 0 ? null : reader(value)));
+          frame.Add(new KeyValuePair<string, object>(name, value.Length == 0 ? null : reader(value)));
         }
         catch(Exception e) when (e is FormatException || e is OverflowException)
         {
