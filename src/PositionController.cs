@@ -389,30 +389,27 @@ namespace Torrimex.Navsuite.Applications.Position
         else
           prHDOP = LT.NoValue;
 
-        // have to copy the channel value to not access the channel memory after the update
-        if(_satInfoList == null)
-          _satInfoList = new List<SatelliteInfo>();
-
-        _satInfoList.Clear();
+        // have to copy the channel value to not access the channel memory after the update; a new
+        // list each time, as the pane may still be reading the one handed on before
+        List<SatelliteInfo> satInfoList = new List<SatelliteInfo>();
 
         if( _observers[Sat].Channel != null &&
             typeof(System.Array).IsInstanceOfType(_observers[Sat].Channel.CurrentValue))
         {
-          lock(_satInfoList)
+          lock(satInfoList)
           {
             foreach( SatelliteInfo mySatInfo in (SatelliteInfo[])_observers[Sat].Channel.CurrentValue)
             {
               // Only entries marked Valid are shown; an empty list clears the table.
               if (mySatInfo.Valid)
-                _satInfoList.Add(mySatInfo);
+                satInfoList.Add(mySatInfo);
             }
           }
         }
 
-        _pane.UpdateSatInfo(_satInfoList, prHDOP );
+        _pane.UpdateSatInfo(satInfoList, prHDOP );
       }
 
-      private List<SatelliteInfo> _satInfoList;
       private bool _Subscribed = false;
 
       private Dictionary<String, ApplicationChannelObserver> _observers;

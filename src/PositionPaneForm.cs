@@ -222,7 +222,7 @@ namespace Torrimex.Navsuite.Applications.Position
       // The position page uses a fixed black background, and only the sat page takes the theme
       // back colour.
       _GPS.BackColor = Color.Black;
-      _GPS.ForeColor = backColour;
+      _GPS.ForeColor = foreColour;
       _satStatus.BackColor = backColour;
       _GPS.SetLabelColors(foreColour, foreColour);
       _GPS.SetTextColors(foreColour, foreColour, foreColour, foreColour, foreColour, foreColour, foreColour, foreColour);

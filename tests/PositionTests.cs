@@ -137,7 +137,8 @@ namespace Torrimex.Navsuite.Tests
     {
       Open();
       Click("btnSatInfo");
-      GpsReceiver receiver = Receiver(Satellites, "Nav.GPS.HDOP=0.9", "", "GPS.Satellites=1,Lost,30,10,5,2");
+      GpsReceiver receiver = Receiver(Satellites, "Nav.GPS.HDOP=0.9", "", "GPS.Satellites=1,Lost,30,10,5,2", "",
+        Satellites, "Nav.GPS.HDOP=1.5", "", "GPS.Satellites=1,Lost,30,10,5,2");
       receiver.WriteNextFrame();
       Assert.Equal(new[] { "3 41 Tracking 45° 30°", "12 45 Tracking 310° 62°", "25 38 Tracking 200° 15°" },
         Enumerable.Range(0, 3).Select(Row));
@@ -145,6 +146,16 @@ namespace Torrimex.Navsuite.Tests
 
       receiver.WriteNextFrame();
       Assert.Equal(new[] { "30 10 Lost 5° 2°", "", "" }, Enumerable.Range(0, 3).Select(Row));
+
+      // Updates from another thread wait for the UI thread; each still shows its own satellites.
+      string rowWithHdop = null;
+      _sat.Controls["lblHDOP"].TextChanged += (sender, e) => rowWithHdop = rowWithHdop ?? (_sat.Controls["lblHDOP"].Text == "HDOP: 1.5" ? Row(0) : null);
+      Thread writer = new Thread(() => { receiver.WriteNextFrame(); receiver.WriteNextFrame(); });
+      writer.Start();
+      writer.Join();
+      for(DateTime end = DateTime.Now.AddSeconds(5); rowWithHdop == null && DateTime.Now < end; Thread.Sleep(50))
+        Application.DoEvents();
+      Assert.Equal("3 41 Tracking 45° 30°", rowWithHdop);
     }
 
     private string Row(int row)
