@@ -257,12 +257,12 @@ namespace Torrimex.Navsuite.Applications.Position
         }
       }
 
-	    private void UnSubscribeToChannel( string ChannelIdentifiers, IClientChannelObserver observer )
+	    private void UnSubscribeToChannel( string channelName, IClientChannelObserver observer )
 	    {
 		  	ClientChannelHandler clientChannelHandler = ClientChannelHandler.Instance;
 	    	if( clientChannelHandler.ClientChannels != null )
 		    {
-				  IClientChannel channel = clientChannelHandler.ClientChannels[ChannelIdentifiers];
+				  IClientChannel channel = clientChannelHandler.ClientChannels[channelName];
 				  if ( channel != null )	
 					  channel.Detach(observer);
 		    }
