@@ -318,11 +318,11 @@ namespace Torrimex.Navsuite.Applications.Position
           // The local time text carries time and date on two lines; for example
           // "12:30\n05/06/2014" splits into "12:30" and "05/06/2014". With no newline, the whole
           // text is the time and the date keeps its default.
-          int firstWhiteSpace = timeOfDay.IndexOf('\n');
-          if( firstWhiteSpace != -1)
+          int firstNewLine = timeOfDay.IndexOf('\n');
+          if( firstNewLine != -1)
           {
-            monthDayYear = timeOfDay.Substring(firstWhiteSpace + 1);			  
-            timeOfDay = timeOfDay.Substring(0, firstWhiteSpace);
+            monthDayYear = timeOfDay.Substring(firstNewLine + 1);			  
+            timeOfDay = timeOfDay.Substring(0, firstNewLine);
           }
         }
 
