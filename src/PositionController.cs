@@ -230,7 +230,7 @@ namespace Torrimex.Navsuite.Applications.Position
         _observers.Add( LocalTime,    new ApplicationChannelObserver() );
         _observers.Add( UTC,          new ApplicationChannelObserver() );
         _observers.Add( TDs /*Position.TDs*/,    new ApplicationChannelObserver() );
-        // Sat will send an array of the following: Status, Sat Numer, Signal, Azimuth and Elevation.
+        // Sat will send an array of the following: Status, Sat Number, Signal, Azimuth and Elevation.
         _observers.Add( Sat,          new ApplicationChannelObserver() );
 
         _observers[ COG ].ChannelChanged += new EventHandler( GPSChanged );
