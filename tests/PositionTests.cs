@@ -153,9 +153,15 @@ namespace Torrimex.Navsuite.Tests
       Thread writer = new Thread(() => { receiver.WriteNextFrame(); receiver.WriteNextFrame(); });
       writer.Start();
       writer.Join();
-      for(DateTime end = DateTime.Now.AddSeconds(5); rowWithHdop == null && DateTime.Now < end; Thread.Sleep(50))
-        Application.DoEvents();
+      PumpMessagesUntil(() => rowWithHdop != null);
       Assert.Equal("3 41 Tracking 45° 30°", rowWithHdop);
+    }
+
+    // Runs the UI thread's queued updates until done is true, for at most five seconds.
+    private static void PumpMessagesUntil(Func<bool> done)
+    {
+      for(DateTime end = DateTime.Now.AddSeconds(5); !done() && DateTime.Now < end; Thread.Sleep(50))
+        Application.DoEvents();
     }
 
     private string Row(int row)
@@ -176,8 +182,7 @@ namespace Torrimex.Navsuite.Tests
       _window.Controls.OfType<CheckBox>().Single().Checked = true;
       Assert.True(_gps.CallResize);
       // The refresh timer's update reaches the UI thread through the application context.
-      for(DateTime end = DateTime.Now.AddSeconds(5); Gps("lblTime") != "12:30 PM" && DateTime.Now < end; Thread.Sleep(50))
-        Application.DoEvents();
+      PumpMessagesUntil(() => Gps("lblTime") == "12:30 PM");
       Assert.Equal("12:30 PM", Gps("lblTime"));
       Assert.False(_gps.CallResize);
     }
